@@ -64,7 +64,7 @@ public class PlacementDialog : MonoBehaviour
             // Count the object kinds held, stopping at two.
             int PlantedObjects = 0;
             // Counting stops at two because only "more than one kind" matters below.
-            if (Script.ObjectInHandType != ObjectTypes.Empty)
+            if (Script.ObjectInHandType != ObjectTypes.Nothing)
                 foreach (int Counter in Script.ObjectCounts)
                     if (Counter != 0)
                     {

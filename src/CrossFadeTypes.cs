@@ -1,0 +1,6 @@
+public enum CrossFadeTypes
+{
+    None,
+    InAndOut,
+    OutOnly
+}
