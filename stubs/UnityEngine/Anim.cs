@@ -89,14 +89,5 @@ namespace UnityEngine
             playing = queue[0];
             queue.RemoveAt(0);
         }
-
-        internal override void OnCloned(Component original)
-        {
-            Animation o = (Animation)original;
-            states = o.states.ConvertAll(s => s.Copy());
-            queue = o.queue.ConvertAll(s => s.Copy());
-            int i = o.states.IndexOf(o.playing);
-            playing = i >= 0 ? states[i] : o.playing?.Copy();
-        }
     }
 }

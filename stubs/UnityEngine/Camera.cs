@@ -41,10 +41,6 @@ namespace UnityEngine
             }
         }
 
-        // OpenGL style view: camera space looks along -z.
-        public Matrix4x4 worldToCameraMatrix =>
-            Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);

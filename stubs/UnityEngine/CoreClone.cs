@@ -72,7 +72,7 @@ namespace UnityEngine
                 var copy = (Component)c.Copy();
                 if (copy is MonoBehaviour mb)
                 {
-                    mb.awoken = mb.live = mb.started = false;
+                    mb.awoken = mb.waking = mb.live = mb.started = false;
                     mb.routines = null;
                 }
                 map[c] = copy;

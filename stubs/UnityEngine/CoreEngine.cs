@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
@@ -75,7 +74,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : seconds;
             float dt = Time.unscaledDeltaTime * Time.timeScale;
             now += dt;
-            Time.time = (float)now;
             while (fixedNow + Time.fixedDeltaTime <= now)
             {
                 fixedNow += Time.fixedDeltaTime;
@@ -179,8 +177,9 @@ namespace UnityEngine
             GameObject go = mb.owner;
             if (!mb.awoken && !Building && !go.prefab && !go.destroyed && !mb.destroyed && go.activeInHierarchy)
             {
-                mb.awoken = true;
+                mb.awoken = mb.waking = true;
                 Call(mb, "Awake", null);
+                mb.waking = false;
             }
             Refresh(mb);
         }
@@ -189,7 +188,7 @@ namespace UnityEngine
         {
             GameObject go = mb.owner;
             bool on = mb.awoken && mb.enabled && !mb.destroyed && !go.destroyed && !go.prefab && go.activeInHierarchy;
-            if (on && !mb.live && !Building)
+            if (on && !mb.live && !Building && !mb.waking)
             {
                 mb.live = true;
                 Call(mb, "OnEnable", null);

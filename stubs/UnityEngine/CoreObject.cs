@@ -92,7 +92,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, live, started;
+        internal bool awoken, waking, live, started;
         internal List<Coroutine> routines;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }

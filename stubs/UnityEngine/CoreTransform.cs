@@ -9,9 +9,13 @@ namespace UnityEngine
         internal Transform parentT;
         internal List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get; set; } = Vector3.zero;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
+        internal static int changes;
+        Vector3 localPos = Vector3.zero, localScl = Vector3.one;
+        Quaternion localRot = Quaternion.identity;
+
+        public Vector3 localPosition { get { return localPos; } set { localPos = value; changes++; } }
+        public Quaternion localRotation { get { return localRot; } set { localRot = value; changes++; } }
+        public Vector3 localScale { get { return localScl; } set { localScl = value; changes++; } }
 
         public Vector3 position
         {
@@ -28,8 +32,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         internal Vector3 lossyScale
         {
@@ -62,8 +64,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform parent) { SetParent(parent, true); }
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, parentT)) return;
@@ -78,6 +78,7 @@ namespace UnityEngine
             Quaternion rot = rotation;
             if (!(parentT is null)) parentT.children.Remove(this);
             parentT = parent;
+            changes++;
             if (!(parent is null))
             {
                 parent.children.Add(this);
@@ -89,13 +90,13 @@ namespace UnityEngine
             localScale = parent is null ? scale : Divide(scale, parent.lossyScale);
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, point);
             return parentT is null ? p : parentT.TransformPoint(p);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             if (!(parentT is null)) point = parentT.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(localRotation) * (point - localPosition), localScale);
@@ -105,7 +106,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation) { position += TransformDirection(translation); }
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         public void LookAt(Vector3 worldPosition)
         {

@@ -48,6 +48,11 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { Prefs.Remove(key); }
 
+        internal static IEnumerable<KeyValuePair<string, string>> Entries()
+        {
+            foreach (KeyValuePair<string, object> pair in Prefs) yield return new KeyValuePair<string, string>(pair.Key, pair.Value.ToString());
+        }
+
         public static void Save()
         {
             if (prefs == null) return;

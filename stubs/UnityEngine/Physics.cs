@@ -42,7 +42,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
+        internal float distance;
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider?.transform; } }
     }
@@ -52,8 +52,6 @@ namespace UnityEngine
         internal Collision(Collider other) { collider = other; }
 
         public Collider collider { get; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public class Rigidbody : Component
@@ -74,6 +72,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         internal Vector3 boxCenter, boxSize = Vector3.one;
+        Box box;
+        int boxAt = -1;
 
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
@@ -82,8 +82,18 @@ namespace UnityEngine
         {
             get
             {
-                var box = new Box(this);
-                return new Bounds(box.center, box.Extents * 2f);
+                Box b = WorldBox;
+                return new Bounds(b.center, b.Extents * 2f);
+            }
+        }
+
+        internal Box WorldBox
+        {
+            get
+            {
+                if (boxAt != Transform.changes) box = new Box(this);
+                boxAt = Transform.changes;
+                return box;
             }
         }
 
@@ -105,12 +115,12 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get { return boxCenter; } set { boxCenter = value; } }
-        public Vector3 size { get { return boxSize; } set { boxSize = value; } }
+        public Vector3 center { get { return boxCenter; } set { boxCenter = value; Transform.changes++; } }
+        public Vector3 size { get { return boxSize; } set { boxSize = value; Transform.changes++; } }
     }
 
     // A collider's box in world space: centre, unit axes and half sizes along them.
-    struct Box
+    internal struct Box
     {
         public Vector3 center;
         public Vector3[] axis;
@@ -189,6 +199,8 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
+        static readonly string[] messages = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit", "OnCollisionEnter" };
+        static readonly Dictionary<Type, bool> listeners = new Dictionary<Type, bool>();
         internal static readonly List<Collider> colliders = new List<Collider>();
         static Dictionary<long, (Collider a, Collider b, bool trigger)> contacts = new Dictionary<long, (Collider, Collider, bool)>();
 
@@ -207,7 +219,7 @@ namespace UnityEngine
             bool found = false;
             foreach (var col in colliders)
             {
-                if (!Queried(col, layerMask, queryTriggerInteraction) || !new Box(col).Ray(origin, direction, out float distance)) continue;
+                if (!Queried(col, layerMask, queryTriggerInteraction) || !col.WorldBox.Ray(origin, direction, out float distance)) continue;
                 if (distance > maxDistance || (found && distance >= hitInfo.distance)) continue;
                 hitInfo = new RaycastHit { point = origin + direction * distance, distance = distance, collider = col };
                 found = true;
@@ -219,7 +231,7 @@ namespace UnityEngine
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             foreach (var col in colliders)
-                if (Queried(col, layerMask, queryTriggerInteraction) && (new Box(col).Closest(position) - position).sqrMagnitude <= radius * radius)
+                if (Queried(col, layerMask, queryTriggerInteraction) && (col.WorldBox.Closest(position) - position).sqrMagnitude <= radius * radius)
                     return true;
             return false;
         }
@@ -236,11 +248,13 @@ namespace UnityEngine
             var boxes = new Box[live.Count];
             var extents = new Vector3[live.Count];
             var bodies = new Rigidbody[live.Count];
+            var listens = new bool[live.Count];
             for (int i = 0; i < live.Count; i++)
             {
-                boxes[i] = new Box(live[i]);
+                boxes[i] = live[i].WorldBox;
                 extents[i] = boxes[i].Extents;
                 bodies[i] = live[i].Body;
+                foreach (var c in live[i].gameObject.components) if (c is MonoBehaviour mb && mb.enabled && Listens(mb.GetType())) listens[i] = true;
             }
             var current = new Dictionary<long, (Collider a, Collider b, bool trigger)>();
             for (int i = 0; i < live.Count; i++)
@@ -248,6 +262,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     bool trigger = a.isTrigger || b.isTrigger;
+                    if (!listens[i] && !listens[j]) continue;
                     if (ReferenceEquals(a.gameObject, b.gameObject) || (!trigger && bodies[i] is null && bodies[j] is null)) continue;
                     if (!(bodies[i] is null) && ReferenceEquals(bodies[i], bodies[j])) continue;
                     Vector3 d = boxes[j].center - boxes[i].center, e = extents[i] + extents[j];
@@ -269,6 +284,13 @@ namespace UnityEngine
                 var (a, b, trigger) = pair.Value;
                 if (trigger && !current.ContainsKey(pair.Key) && a.Live && b.Live) Send("OnTriggerExit", a, b, b, a);
             }
+        }
+
+        static bool Listens(Type type)
+        {
+            if (!listeners.TryGetValue(type, out bool listens))
+                listeners[type] = listens = Array.Exists(messages, m => Engine.FindMethod(type, m) != null);
+            return listens;
         }
 
         static void Send(string message, Collider a, Collider b, object forA, object forB)

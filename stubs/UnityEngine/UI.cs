@@ -26,14 +26,7 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 
-        public CanvasRenderer canvasRenderer
-        {
-            get
-            {
-                CanvasRenderer r = GetComponent<CanvasRenderer>();
-                return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
-            }
-        }
+        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
