@@ -10,11 +10,8 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
-        float setAspect;
 
-        public float aspect { get => setAspect > 0f ? setAspect : (float)Screen.width / Screen.height; set => setAspect = value; }
+        public float aspect => (float)Screen.width / Screen.height;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -31,20 +28,14 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (!orthographic) return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-                float h = orthographicSize, w = h * aspect;
-                return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
-            }
-        }
+        public Matrix4x4 projectionMatrix => Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
+
+        internal float TanHalfFov => (float)Math.Tan(fieldOfView * Math.PI / 360.0);
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfH = orthographic ? orthographicSize : p.z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float halfH = p.z * TanHalfFov;
             return new Vector3(0.5f + 0.5f * p.x / (halfH * aspect), 0.5f + 0.5f * p.y / halfH, p.z);
         }
 
@@ -56,10 +47,10 @@ namespace UnityEngine
 
         public Ray ViewportPointToRay(Vector3 position)
         {
-            float halfH = orthographic ? orthographicSize : nearClipPlane * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float halfH = nearClipPlane * TanHalfFov;
             Vector3 local = new Vector3((position.x * 2f - 1f) * halfH * aspect, (position.y * 2f - 1f) * halfH, nearClipPlane);
             Vector3 origin = transform.position + transform.rotation * local;
-            return new Ray(origin, orthographic ? transform.rotation * Vector3.forward : origin - transform.position);
+            return new Ray(origin, origin - transform.position);
         }
 
         public Ray ScreenPointToRay(Vector3 position) =>
@@ -73,14 +64,13 @@ namespace UnityEngine
         {
             Quaternion q = camera.transform.rotation;
             Vector3 pos = camera.transform.position, fwd = q * Vector3.forward;
-            float tanV = camera.orthographic ? 0f : (float)Math.Tan(camera.fieldOfView * Math.PI / 360.0), tanH = tanV * camera.aspect;
-            float h = camera.orthographic ? camera.orthographicSize : 0f, w = h * camera.aspect;
+            float tanV = camera.TanHalfFov, tanH = tanV * camera.aspect;
             return new[]
             {
-                new Plane(q * new Vector3(1f, 0f, tanH), pos + q * new Vector3(-w, 0f, 0f)),
-                new Plane(q * new Vector3(-1f, 0f, tanH), pos + q * new Vector3(w, 0f, 0f)),
-                new Plane(q * new Vector3(0f, 1f, tanV), pos + q * new Vector3(0f, -h, 0f)),
-                new Plane(q * new Vector3(0f, -1f, tanV), pos + q * new Vector3(0f, h, 0f)),
+                new Plane(q * new Vector3(1f, 0f, tanH), pos),
+                new Plane(q * new Vector3(-1f, 0f, tanH), pos),
+                new Plane(q * new Vector3(0f, 1f, tanV), pos),
+                new Plane(q * new Vector3(0f, -1f, tanV), pos),
                 new Plane(fwd, pos + fwd * camera.nearClipPlane),
                 new Plane(-fwd, pos + fwd * camera.farClipPlane),
             };

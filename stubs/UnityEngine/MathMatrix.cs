@@ -30,17 +30,5 @@ namespace UnityEngine
             r[3, 2] = -1f;
             return r;
         }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 r = identity;
-            r[0, 0] = 2f / (right - left);
-            r[1, 1] = 2f / (top - bottom);
-            r[2, 2] = -2f / (zFar - zNear);
-            r[0, 3] = -(right + left) / (right - left);
-            r[1, 3] = -(top + bottom) / (top - bottom);
-            r[2, 3] = -(zFar + zNear) / (zFar - zNear);
-            return r;
-        }
     }
 }

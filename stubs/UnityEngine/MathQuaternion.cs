@@ -63,7 +63,7 @@ namespace UnityEngine
         }
 
         // The rotation whose matrix has the given columns (orthonormal, right-handed as a matrix).
-        internal static Quaternion FromAxes(Vector3 c0, Vector3 c1, Vector3 c2)
+        static Quaternion FromAxes(Vector3 c0, Vector3 c1, Vector3 c2)
         {
             double m00 = c0.x, m10 = c0.y, m20 = c0.z, m01 = c1.x, m11 = c1.y, m21 = c1.z, m02 = c2.x, m12 = c2.y, m22 = c2.z;
             double t = m00 + m11 + m22, qx, qy, qz, qw;
@@ -127,8 +127,6 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is Quaternion q && Equals(q);
