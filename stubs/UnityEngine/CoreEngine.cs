@@ -25,7 +25,7 @@ namespace UnityEngine
     public static class Engine
     {
         sealed class SceneInfo { public string name; public Action builder; public int buildIndex; }
-        sealed class PendingLoad { public SceneInfo scene; public LoadSceneMode mode; public AsyncOperation operation; }
+        sealed class PendingLoad { public SceneInfo scene; public LoadSceneMode mode; public AsyncOperation operation; public double at; }
 
         static readonly List<SceneInfo> scenes = new List<SceneInfo>();
         static readonly List<PendingLoad> loads = new List<PendingLoad>();
@@ -35,6 +35,7 @@ namespace UnityEngine
         static double now, fixedNow;
 
         public static bool Building { get; private set; }
+        public static float AsyncLoadSeconds { get; set; }
         public static bool QuitRequested { get; private set; }
         internal static int BuildCount { get; private set; }
         internal static Scene ActiveScene { get { return activeScene == null ? new Scene(null, -1) : new Scene(activeScene.name, activeScene.buildIndex); } }
@@ -105,16 +106,16 @@ namespace UnityEngine
                 destroys.RemoveAt(i);
                 if (o) DestroyNow(o);
             }
-            while (loads.Count > 0)
+            for (int i; (i = loads.FindIndex(l => l.at <= now)) >= 0;)
             {
-                PendingLoad load = loads[0];
-                loads.RemoveAt(0);
+                PendingLoad load = loads[i];
+                loads.RemoveAt(i);
                 LoadNow(load.scene, load.mode);
                 load.operation.isDone = true;
             }
         }
 
-        internal static AsyncOperation QueueLoad(int buildIndex, string name, LoadSceneMode mode)
+        internal static AsyncOperation QueueLoad(int buildIndex, string name, LoadSceneMode mode, float delay = 0)
         {
             SceneInfo scene = scenes.Find(s => name == null ? buildIndex >= 0 && s.buildIndex == buildIndex : s.name == name);
             if (scene == null)
@@ -122,7 +123,7 @@ namespace UnityEngine
                 Console.Error.WriteLine("Scene '" + (name ?? buildIndex.ToString()) + "' couldn't be loaded: it is not registered.");
                 return null;
             }
-            var load = new PendingLoad { scene = scene, mode = mode, operation = new AsyncOperation() };
+            var load = new PendingLoad { scene = scene, mode = mode, operation = new AsyncOperation(), at = now + delay };
             loads.Add(load);
             return load.operation;
         }

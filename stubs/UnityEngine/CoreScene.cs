@@ -29,6 +29,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return Engine.ActiveScene; }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Engine.QueueLoad(sceneBuildIndex, null, mode); }
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Engine.QueueLoad(-1, sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.QueueLoad(sceneBuildIndex, null, LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.QueueLoad(sceneBuildIndex, null, LoadSceneMode.Single, Engine.AsyncLoadSeconds); }
     }
 }
