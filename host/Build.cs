@@ -72,6 +72,7 @@ public static class Build
     {
         var d = Ui(name, parent).AddComponent<Dropdown>();
         d.ClearOptions();
+        d.captionText = Text("Text", d.gameObject);
         d.AddOptions(new List<string>(options));
         return d;
     }
@@ -80,13 +81,6 @@ public static class Build
     {
         var a = go.AddComponent<AudioSource>();
         a.clip = new AudioClip(clip, length);
-        return a;
-    }
-
-    public static Animation Anim(GameObject go, params string[] clips)
-    {
-        var a = go.AddComponent<Animation>();
-        foreach (var c in clips) a.AddClip(c, 1, false);
         return a;
     }
 

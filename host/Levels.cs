@@ -42,7 +42,7 @@ public static class Levels
         UnplacedBlastTurret = Prefab(Make.Obj("UnplacedBlastTurret"));
         Material(UnplacedBlastTurret, new Color(0, 1, 0, 0.5f));
         Make.Obj("BulletSpawnPoint", UnplacedBlastTurret, 0, 0.5f, 0.6f);
-        Make.Obj("ShellSpawnPoint", UnplacedBlastTurret, 0.3f, 0.5f, 0);
+        Make.Obj("ShellSpawnPoint", UnplacedBlastTurret, 0.5f, 0.5f, 0); // as on the placed turret: off the player's collider, where the facing ray starts
         Unplaceable = new Material(Shader.Find("Standard")) { color = new Color(1, 0, 0, 0.5f) };
 
         Spike = Prefab(Make.Obj("SpikeTrap", null, 0, 0, 0, "ObjectInGround", "JumpOverTrap"));
@@ -207,19 +207,19 @@ public static class Levels
         float right = w / 2;
         Make.Box(Make.Obj("RedBorder", null, right - 4, 0.5f, 0, "PlayerWall", "Unwalkable"), 0.2f, 1, d);
 
-        // Kittens sit in houses on the left, their doors facing the enemies on the right.
+        // Kittens sit in houses on the left (mid-ground in graveyards), their doors facing the right.
         var kittens = new List<Transform>();
-        int kittenCount = level <= 10 ? 1 : 3;
+        int kittenCount = level <= 10 ? 1 : level == 16 ? 0 : 3; // on 16 the player is the one to protect
         for (int i = 0; i < kittenCount; i++)
         {
-            float kx = 2 - right, kz = -2 + i * 4;
+            float kx = graveyard ? -3 : 2 - right, kz = graveyard ? -6 + i * 5 : -2 + i * 4;
             kittens.Add(Kitten("Kitten" + (i + 1), kx, kz).transform);
             Rock(kx + 0.25f, kz + 1.5f, 3.5f, 0.4f);
             Rock(kx + 0.25f, kz - 1.5f, 3.5f, 0.4f);
             Rock(kx - 1.5f, kz, 0.4f, 3.4f);
         }
         for (int i = 1; i < level && i < 6; i++) Rock(i * 2.2f - 6, (i % 2 == 0 ? 2.5f : -4.5f), 1, 1);
-        Player(0, 0);
+        Player(graveyard ? 4.05f : 0.05f, 0.15f); // inside one 0.3 A* cell: a start on a cell border puts a click on the player's own spot in the next cell
 
         if (graveyard) return;
         int enemies = level <= 10 ? level : 6;
@@ -261,7 +261,7 @@ public static class Levels
         Make.Box(p, 0.6f, 1.8f, 0.6f, false, 0.9f);
         Make.Anim(p, 1, true, "Walk", "Idle");
         Make.Anim(p, 0.5f, false, "Plant");
-        Make.Obj("WeaponSlot", p, 0.35f, 1, 0.3f);
+        Make.Obj("WeaponSlot", p, 0, 1, 0);
         var unit = p.AddComponent<Unit>();
         unit.MoveAnimationName = "Walk";
         unit.IdleAnimationName = "Idle";

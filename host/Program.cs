@@ -21,6 +21,8 @@ public static class Program
         }
         Engine.AddScene("Inventory", UiScenes.Inventory, true);
         Engine.AddScene("Story", Levels.Story, false);
+        Engine.AddScene("Parts", UiScenes.Parts, false);
+        Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0));
         Engine.Start(0);
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -43,6 +45,7 @@ public static class Program
             case "hold": Key(name, Number(last)); break;
             case "click": Click(string.Join(" ", a, 1, a.Length - 1)); break;
             case "ground": Ground(Number(a[1]), Number(a[2]), a.Length > 3 ? int.Parse(a[3]) : 0); break;
+            case "mouse": Input.SetMousePosition(new Vector3(Number(a[1]), Number(a[2]), 0)); EventSystem.PointerOverGameObject = false; Frames(1); break;
             case "scroll": Input.SetScroll(new Vector2(0, Number(a[1]))); Frames(1); break;
             case "slider": Find(name).GetComponent<Slider>().value = Number(last); Frames(1); break;
             case "dropdown": Find(name).GetComponent<Dropdown>().value = int.Parse(last); Frames(1); break;
@@ -53,6 +56,9 @@ public static class Program
                 Frames(1);
                 break;
             case "show": Show(); break;
+            case "inspect": Inspect(string.Join(" ", a, 1, a.Length - 1)); break;
+            case "loadtime": Engine.AsyncLoadSeconds = Number(a[1]); break;
+            case "find": Found(string.Join(" ", a, 1, a.Length - 1)); break;
             case "quit": Engine.Quit(); break;
             default: Console.WriteLine("unknown command: " + string.Join(" ", a)); break;
         }
@@ -65,11 +71,13 @@ public static class Program
         for (int i = 0; i < count && !Engine.QuitRequested; i++) Engine.RunFrame(Step);
     }
 
+    // "w&d" holds several keys together.
     static void Key(string name, float seconds)
     {
-        Input.SetKey(name, true);
+        string[] keys = name.Length > 1 ? name.Split('&') : new[] { name };
+        foreach (string k in keys) Input.SetKey(k, true);
         Frames(Math.Max(1, Mathf.RoundToInt(seconds * 60)));
-        Input.SetKey(name, false);
+        foreach (string k in keys) Input.SetKey(k, false);
         Frames(1);
     }
 
@@ -83,7 +91,9 @@ public static class Program
     static void Click(string name)
     {
         var go = Find(name);
-        foreach (var handler in go.GetComponents<IPointerClickHandler>())
+        var graphic = go.GetComponent<Graphic>();
+        if (graphic != null && !graphic.raycastTarget) Console.WriteLine("click missed: " + name);
+        else foreach (var handler in go.GetComponents<IPointerClickHandler>())
             handler.OnPointerClick(new PointerEventData(EventSystem.current));
         Frames(1);
     }
@@ -98,7 +108,48 @@ public static class Program
         Frames(1);
     }
 
+    static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
+
+    static void Found(string name)
+    {
+        foreach (var go in GameObject.SceneObjects)
+            if (go.activeInHierarchy && go.name == name)
+            {
+                var rt = go.GetComponent<RectTransform>();
+                var dd = go.GetComponent<Dropdown>();
+                Console.WriteLine("found " + PathOf(go.transform) + (rt ? " size " + rt.sizeDelta.x.ToString("0.#", CultureInfo.InvariantCulture) + "x"
+                    + rt.sizeDelta.y.ToString("0.#", CultureInfo.InvariantCulture) : "") + (dd ? " options " + string.Join("|", dd.options.ConvertAll(o => o.text)) : ""));
+            }
+    }
+
     static string OneLine(string s) => s.Replace("\n", "\\n");
+
+    static string F(float v) => v.ToString("0.00", CultureInfo.InvariantCulture);
+
+    static string C(Color c) => F(c.r) + " " + F(c.g) + " " + F(c.b) + " " + F(c.a);
+
+    // One active object as an inspector lists it: local pose, UI place, alpha and colour, light, sound and playing clip.
+    static void Inspect(string name)
+    {
+        var go = Find(name);
+        Transform t = go.transform;
+        string s = "inspect " + name + " at " + F(t.localPosition.x) + " " + F(t.localPosition.y) + " " + F(t.localPosition.z) + " tilt " + F(t.localEulerAngles.x);
+        var rt = go.GetComponent<RectTransform>();
+        if (rt) s += " ui " + F(rt.anchoredPosition.x) + " " + F(rt.anchoredPosition.y) + " size " + F(rt.sizeDelta.x) + " " + F(rt.sizeDelta.y);
+        var cr = go.GetComponent<CanvasRenderer>();
+        if (cr) s += " alpha " + F(cr.GetAlpha());
+        var g = go.GetComponent<Graphic>();
+        if (g) s += (g.enabled ? "" : " off") + " colour " + C(g.color);
+        var r = go.GetComponent<Renderer>();
+        if (r && r.sharedMaterial != null) s += " colour " + C(r.sharedMaterial.color);
+        var light = go.GetComponent<Light>();
+        if (light) s += " light " + C(light.color);
+        var audio = go.GetComponent<AudioSource>();
+        if (audio) s += " volume " + F(audio.volume) + (audio.isPlaying ? " sound " + F(audio.time) : "");
+        var anim = go.GetComponent<Animation>();
+        if (anim) foreach (AnimationState state in anim) if (anim.IsPlaying(state.name)) s += " clip " + state.name + " " + F(state.time);
+        Console.WriteLine(s);
+    }
 
     static void Show()
     {
@@ -114,7 +165,15 @@ public static class Program
         {
             var t = Dialog.Script.DialogInstance.transform.Find("Dialog Canvas/DialogWindow/Background/Dialog Text");
             if (t) Console.WriteLine("dialog: " + OneLine(t.GetComponent<Text>().text));
+            var w = Dialog.Script.DialogInstance.transform.Find("Dialog Canvas/DialogWindow");
+            if (w) Console.WriteLine("dialog box: " + w.GetComponent<RectTransform>().sizeDelta.x.ToString("0", CultureInfo.InvariantCulture) + "x"
+                + w.GetComponent<RectTransform>().sizeDelta.y.ToString("0", CultureInfo.InvariantCulture) + " alpha "
+                + w.GetChild(0).GetComponent<CanvasRenderer>().GetAlpha().ToString("0.00", CultureInfo.InvariantCulture));
         }
+        foreach (var go in GameObject.SceneObjects)
+            if (go.activeInHierarchy)
+                foreach (var s in go.GetComponents<AudioSource>())
+                    if (s.isPlaying) Console.WriteLine("sound: " + s.clip.name);
         var player = GameObject.Find("Player");
         if (player) Console.WriteLine("money: " + player.GetComponent<PlayerController>().MoneyLeft);
         if (global::Main.MainScript) Console.WriteLine("time left: " + global::Main.TimeLeft.ToString(CultureInfo.InvariantCulture));
@@ -126,6 +185,7 @@ public static class Program
                     + " " + unit.transform.position.z.ToString("0.00", CultureInfo.InvariantCulture)
                     + (unit.GetComponent<Unit>() && tag == "Enemy" ? " dead " + unit.GetComponent<Unit>().Dead : ""));
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+        Console.WriteLine("screen: " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? "" : " windowed"));
         foreach (var pref in PlayerPrefs.Entries()) Console.WriteLine("pref " + pref.Key + " = " + OneLine(pref.Value));
     }
 }

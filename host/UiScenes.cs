@@ -12,6 +12,22 @@ public static class UiScenes
         Ui.Sized(Build.Text("LoadingText", Build.Ui("Canvas"), "Loading"), 300, 40);
     }
 
+    // Small parts no level places: a box tinted by three sliders or a click, a lamp tinted by a click, a key pressed in and out.
+    public static void Parts()
+    {
+        var tint = Build.Obj("Colour Box").AddComponent<ChangeColor>();
+        tint.gameObject.AddComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        var lamp = Build.Obj("Lamp");
+        lamp.AddComponent<Light>();
+        lamp.AddComponent<ChangeColor>();
+        var canvas = Build.Ui("Canvas");
+        Build.Slider("Red Slider", canvas, 0, 1, 1).onValueChanged.AddListener(tint.SetRed);
+        Build.Slider("Green Slider", canvas, 0, 1, 1).onValueChanged.AddListener(tint.SetGreen);
+        Build.Slider("Blue Slider", canvas, 0, 1, 1).onValueChanged.AddListener(tint.SetBlue);
+        var key = Build.Button("Press Key", canvas);
+        key.onClick.AddListener(key.gameObject.AddComponent<PressAnimation>().Press);
+    }
+
     public static void Inventory()
     {
         var root = Build.Obj("Inventory");

@@ -180,7 +180,7 @@ public class PlayerController : MonoBehaviour
 		case ( (int)Difficulty.Normal ):
 			// Normal gives 200 plus 1.3 times the base, truncated. For example, level 4 gives 650
 			// * 1.3 = 845, plus 200 = 1045.
-			float f = ( MoneyLeft.GetValue() * 1.3f );
+			float f = ( MoneyLeft.GetValue() * 13 / 10f );
 			MoneyLeft = new SafeInt( 200 + (int)f );
 			break;
 		case ( (int)Difficulty.Hard ):

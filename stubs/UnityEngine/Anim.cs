@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine API (not the engine itself): Animation and AnimationState (clip timing only, no poses).
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,7 +28,7 @@ namespace UnityEngine
         internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
     }
 
-    public class Animation : Behaviour
+    public class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> states = new List<AnimationState>();
         List<AnimationState> queue = new List<AnimationState>();
@@ -38,6 +39,8 @@ namespace UnityEngine
         public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
 
         public bool isPlaying { get { return playing != null; } }
+
+        public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 
         public bool IsPlaying(string name) { return playing != null && playing.name == name; }
 
