@@ -77,7 +77,7 @@ public class JobsETests
 
     // Level 13 with only Champion2 walking, straight west along z = -1.95 from x = -2.05 to the first kitten's door,
     // over a trap of the kind placed at x = -7; returns the highest point it reached and whether it lived.
-    static (float, int, bool) ChampionOver(ObjectTypes trap, bool wallBehind = false)
+    static (float, Unit, bool) ChampionOver(ObjectTypes trap, bool wallBehind = false)
     {
         InProcess.Load(13);
         foreach (var e in GameObject.FindGameObjectsWithTag("Enemy")) e.GetComponent<Unit>().StartDelay = 100;
@@ -90,8 +90,8 @@ public class JobsETests
         InProcess.Frames(0.1f);
         if (wallBehind)
         {
-            // Once its path is set, a wall across the line 1.6 past the trap makes the landing line unwalkable.
-            Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, 90, 0), new Vector3(-8.6f, 0.5f, -1.95f));
+            // Once its path is set, a wall across the line 1.2 past the trap makes the landing line unwalkable.
+            Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, 90, 0), new Vector3(-8.2f, 0.5f, -1.95f));
             GameObject.Find("A*").GetComponent<Grid>().CreateGrid(false);
         }
         float top = 0;
@@ -100,16 +100,101 @@ public class JobsETests
             InProcess.Frames(1 / 60f);
             top = Math.Max(top, champion.transform.position.y);
         }
-        return (top, champion.Dead, GameObject.FindGameObjectsWithTag("ObjectInGround").Length == 1);
+        return (top, champion, GameObject.FindGameObjectsWithTag("ObjectInGround").Length == 1);
     }
 
     [Fact]
     public void Job17_ChampionJumpsOverAStickerBomb()
     {
-        foreach (var t in new[] { ObjectTypes.StickerBomb, ObjectTypes.SpikeTrap, ObjectTypes.SlowTrap})
+        var (top, champion, bombLeft) = ChampionOver(ObjectTypes.StickerBomb);
+        Assert.Equal(0.95f, top, 0.01f);
+        Assert.Equal(0, champion.Dead);
+        Assert.True(bombLeft);
+    }
+
+    [Fact]
+    public void ChampionsJumpHigherOverSpikesAndOverSlimesButNotWhenTheLandingLineIsBlocked()
+    {
+        var (top, champion, _) = ChampionOver(ObjectTypes.SpikeTrap);
+        Assert.Equal((1.08f, 0), (MathF.Round(top, 2), champion.Dead));
+        (top, champion, _) = ChampionOver(ObjectTypes.SlowTrap);
+        Assert.Equal((0.95f, 5f), (MathF.Round(top, 2), champion.speed));
+        (top, champion, bool bombLeft) = ChampionOver(ObjectTypes.StickerBomb, true);
+        Assert.Equal((0f, 1, false), (top, champion.Dead, bombLeft));
+        (top, champion, _) = ChampionOver(ObjectTypes.SpikeTrap, true);
+        Assert.Equal((0f, 1), (top, champion.Dead));
+        (top, champion, _) = ChampionOver(ObjectTypes.SlowTrap, true);
+        Assert.Equal((0f, 0, 5f / 3), (top, champion.Dead, champion.speed));
+    }
+
+    // The host's output split at each show: [1] is what the first show printed, [0] what came before it.
+    static string[] Shows(string commands, string prefs)
+    {
+        return HostRun.Run("wait 0.5;click Continue Button;wait 2;" + commands, prefs).Split("--- show");
+    }
+
+    [Fact]
+    public void Job19_WinningLevel2WithASilverMedalUnlocksLevel3AndLoadsIt()
+    {
+        var shows = Shows("click Stickerbomb/UpButton;click PlayButton;wait 1;ground -5 -2;wait 3;key space;wait 0.5;"
+            + "click FinishedButton;wait 5.1;show;wait 5;show", "int\tLastUnlockedLevel\t2\n");
+        Assert.Contains("text LevelEndText: Enemies stopped. You won level 2!", shows[1]);
+        Assert.Contains("money: 200", shows[1]);
+        Assert.Contains("sound: SilverMedal", shows[1]);
+        Assert.Contains("pref Progress = 02", shows[1]);
+        Assert.Contains("pref LastUnlockedLevel = 3", shows[1]);
+        Assert.Contains("scene: Level3", shows[2]);
+        Assert.DoesNotContain("LevelEndText", shows[2]);
+    }
+
+    [Fact]
+    public void WinningLevel10EndsTheDemoAndABetterMedalReplacesTheSavedOne()
+    {
+        // Three walls across the kitten's door: every goblin is blocked, which wins the level with $2600 left (gold).
+        var shows = Shows("click Wall/UpButton;click Wall/UpButton;click Wall/UpButton;click PlayButton;wait 1;ground -10.95 -2.85;wait 4;"
+            + "key q;key q;key q;key q;key q;key q;key space;wait 1;ground -10.95 -1.95;wait 2;key space;wait 1;ground -10.95 -1.05;wait 2;"
+            + "key space;wait 1;click FinishedButton;wait 10;show;wait 2;show", "int\tLastUnlockedLevel\t10\nstring\tProgress\t0000000003\n");
+        Assert.Equal(10, shows[1].Split('\n').Count(l => l.EndsWith(": Blocked.")));
+        Assert.Contains("dialog: You have completed the demo version. Buy the game to enjoy 14 more challenging levels!", shows[1]);
+        Assert.Contains("OpenURL: http://www.game-store.example/buy.php?r=democompleted", shows[0]);
+        Assert.Contains("pref Progress = 0000000001", shows[1]);
+        Assert.Contains("pref LastUnlockedLevel = 11", shows[1]);
+        Assert.Contains("scene: Level10", shows[2]);
+        Assert.Contains("text Continue Button/Text: Continue", shows[2]);
+    }
+
+    [Fact]
+    public void KittenKilledLosesTheLevelAndReloadsIt()
+    {
+        var shows = Shows("click PlayButton;click FinishedButton;wait 6;show;wait 5;show", "int\tLastUnlockedLevel\t2\n");
+        Assert.Contains("text LevelEndText: Kitten was killed. You lost level 2.", shows[1]);
+        Assert.DoesNotContain("pref Progress", shows[1]);
+        Assert.Contains("scene: Level2", shows[2]);
+        Assert.Contains("time left: 60", shows[2]);
+        Assert.DoesNotContain("LevelEndText", shows[2]);
+        Assert.Contains("pref LastUnlockedLevel = 2", shows[2]);
+    }
+
+    static string LevelEndText { get { return GameObject.Find("2D Canvas/LevelEndText").GetComponent<Text>().text; } }
+
+    [Fact]
+    public void BlockedPathsLoseLevels12To20AndTheLevelReloads()
+    {
+        foreach (int level in new[] { 12, 16, 20 })
         {
-        Console.WriteLine(ChampionOver(t));
-        Console.WriteLine(ChampionOver(t, true));
+            InProcess.Load(level);
+            if (level == 16)
+                for (int i = 0; i < 16; i++)
+                    Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, i < 8 ? 0 : 90, 0), i < 8
+                        ? new Vector3(i % 4 * 0.8f - 1.2f, 0.5f, i < 4 ? 1.5f : -1.5f) : new Vector3(i < 12 ? 1.5f : -1.5f, 0.5f, i % 4 * 0.8f - 1.2f));
+            else WallUpKittens();
+            InProcess.Attack();
+            InProcess.Frames(level == 16 ? 7 : 1);
+            Console.WriteLine(level + ": " + LevelEndText + " " + Main.BlockedPathLoss);
+            Assert.Equal(level == 16 ? "You blocked all possible paths to yourself. You lost level 16."
+                : "You blocked paths to the kittens. You lost level " + level + ".", LevelEndText);
         }
+        InProcess.Frames(5.5f);
+        Assert.Equal(("", 60f, false), (LevelEndText, Main.TimeLeft, Main.BlockedPathLoss));
     }
 }

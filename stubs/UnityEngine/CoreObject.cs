@@ -44,7 +44,8 @@ namespace UnityEngine
         public override int GetHashCode() { return id; }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (obj) Engine.DestroyLater(obj, t); }
+        // As in Unity, a prefab (an asset) is never destroyed by Destroy.
+        public static void Destroy(Object obj, float t) { if (obj && !((obj as GameObject ?? (obj as Component)?.gameObject)?.prefab ?? false)) Engine.DestroyLater(obj, t); }
         public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
