@@ -115,7 +115,7 @@ public static class Levels
         else go.AddComponent<global::HammerTrap>();
         Make.Box(Make.Obj("unwalkablebox", go, 0, 0.25f, 0, null, "Unwalkable"), 0.6f, 0.5f, 0.6f);
         Make.Box(Make.Obj("MetalPole", go, 0, 0.75f, 0), 0.1f, 1.5f, 0.1f);
-        Make.Box(Make.Obj("Reach", go, 0, 0, 0, "ColliderEnabler"), 2.4f, 1, 2.4f, true, 0.5f);
+        Make.Box(Make.Obj("Reach", go, 0, 0, 0, "ColliderEnabler", "Ignore Raycast"), 2.4f, 1, 2.4f, true, 0.5f);
         return go;
     }
 

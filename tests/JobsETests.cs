@@ -180,21 +180,41 @@ public class JobsETests
     [Fact]
     public void BlockedPathsLoseLevels12To20AndTheLevelReloads()
     {
-        foreach (int level in new[] { 12, 16, 20 })
+        foreach (int level in new[] { 16, 20, 12 })
         {
             InProcess.Load(level);
             if (level == 16)
                 for (int i = 0; i < 16; i++)
-                    Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, i < 8 ? 0 : 90, 0), i < 8
-                        ? new Vector3(i % 4 * 0.8f - 1.2f, 0.5f, i < 4 ? 1.5f : -1.5f) : new Vector3(i < 12 ? 1.5f : -1.5f, 0.5f, i % 4 * 0.8f - 1.2f));
+                    Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, i < 8 ? 0 : 90, 0), Player.transform.position + (i < 8
+                        ? new Vector3(i % 4 * 0.8f - 1.2f, 0.5f, i < 4 ? 1.5f : -1.5f) : new Vector3(i < 12 ? 1.5f : -1.5f, 0.5f, i % 4 * 0.8f - 1.2f)));
             else WallUpKittens();
             InProcess.Attack();
-            InProcess.Frames(level == 16 ? 7 : 1);
-            Console.WriteLine(level + ": " + LevelEndText + " " + Main.BlockedPathLoss);
+            InProcess.Frames(level == 16 ? 3 : 1);
             Assert.Equal(level == 16 ? "You blocked all possible paths to yourself. You lost level 16."
                 : "You blocked paths to the kittens. You lost level " + level + ".", LevelEndText);
         }
         InProcess.Frames(5.5f);
-        Assert.Equal(("", 60f, false), (LevelEndText, Main.TimeLeft, Main.BlockedPathLoss));
+        Assert.Equal(("", 360f, false), (LevelEndText, Main.TimeLeft, Main.BlockedPathLoss));
+    }
+
+    [Fact]
+    public void Level23IsLostUnlessAnEnemyTouchedTheFountain()
+    {
+        foreach (bool touched in new[] { false, true })
+        {
+            InProcess.Load(23);
+            InProcess.Attack();
+            var enemies = GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.GetComponent<Unit>()).ToArray();
+            if (touched)
+            {
+                enemies[0].transform.position = GameObject.Find("Fountain").transform.position - Vector3.up * 0.5f;
+                InProcess.Frames(0.1f);
+                Assert.Equal("Success!", GameObject.Find("Units UI Canvas/WaitTextFountain").GetComponent<Text>().text);
+            }
+            foreach (var e in enemies) e.GotHit();
+            InProcess.Frames(0.1f);
+            Assert.Equal(touched ? "Enemies stopped. You won level 23!" : "Enemies stopped but you failed the fountain kill. You lost level 23!", LevelEndText);
+            Assert.Equal(touched ? '1' : '0', PlayerPrefs.GetString("Progress").PadRight(23, '0')[22]);
+        }
     }
 }
