@@ -55,7 +55,7 @@ public static class InProcess
         }
         // The kept UI goes too (with any fade still running on it): Main makes it afresh.
         foreach (string kept in new[] { "2D Canvas", "UIOnTopOfUnits", "PlacementDialog" })
-            if (UnityEngine.GameObject.Find(kept)) UnityEngine.Object.DestroyImmediate(UnityEngine.GameObject.Find(kept));
+            UnityEngine.Object.DestroyImmediate(UnityEngine.GameObject.Find(kept));
         Mainmenu.On = false;
         SceneFading.LoadingScene = false;
         UnityEngine.Engine.Start(level);

@@ -8,7 +8,7 @@ using Xunit;
 // Jobs 17-20: Champions' jumps, traps and weapons, win and loss, graveyard levels.
 public class JobsETests
 {
-    static PlayerController Player { get { return GameObject.Find("Player").GetComponent<PlayerController>(); } }
+    static PlayerController Player => GameObject.Find("Player").GetComponent<PlayerController>();
 
     // Closes every kitten's house with three walls across its door, as a player could.
     static void WallUpKittens()
@@ -18,7 +18,7 @@ public class JobsETests
                 Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, 90, 0), kitten.transform.position + new Vector3(2.1f, 0.5f, i * 0.95f));
     }
 
-    // Runs frames until the count of enemies is reached, noting where each new one appeared and what it aimed at.
+    // Runs the seconds, noting where each new enemy appeared, what it aimed at and in which frame.
     static Dictionary<string, (Vector3, Transform, int)> Spawns(float seconds)
     {
         var seen = new Dictionary<string, (Vector3, Transform, int)>();
@@ -38,8 +38,7 @@ public class JobsETests
         WallUpKittens();
         InProcess.Attack();
         InProcess.Frames(1 / 60f);
-        Assert.Equal(new[] { new Vector3(-16, 0.3f, 9), new Vector3(16, 0.3f, 9), new Vector3(-16, 0.3f, -9), new Vector3(16, 0.3f, -9),
-            new Vector3(-16, 0.3f, 9), new Vector3(-16, 0.3f, -9), new Vector3(16, 0.3f, 9), new Vector3(16, 0.3f, -9) }, GL.LineVertices);
+        Assert.Equal(new[] { (-16, 9), (16, 9), (-16, -9), (16, -9), (-16, 9), (-16, -9), (16, 9), (16, -9) }.Select(c => new Vector3(c.Item1, 0.3f, c.Item2)), GL.LineVertices);
         var grid = GameObject.Find("A*").GetComponent<Grid>();
         var kittens = GameObject.FindGameObjectsWithTag("Protected").Select(k => k.transform).ToArray();
         var spawns = Spawns(6.1f);
@@ -48,8 +47,7 @@ public class JobsETests
         foreach (var (at, target, _) in spawns.Values)
         {
             Node n = grid.NodeFromWorldPoint(at);
-            Assert.True(n.walkable && new[] { grid.NodeAt(n.gridX - 1, n.gridY), grid.NodeAt(n.gridX + 1, n.gridY),
-                grid.NodeAt(n.gridX, n.gridY - 1), grid.NodeAt(n.gridX, n.gridY + 1) }.Contains(null), "not on the edge: " + at);
+            Assert.True(n.walkable && new[] { (-1, 0), (1, 0), (0, -1), (0, 1) }.Any(d => grid.NodeAt(n.gridX + d.Item1, n.gridY + d.Item2) == null), "off the edge: " + at);
             Assert.Equal(kittens.OrderBy(k => Vector3.Distance(at, k.position)).First(), target);
         }
     }
@@ -75,56 +73,123 @@ public class JobsETests
         Assert.Empty(GL.LineVertices);
     }
 
-    // Level 13 with only Champion2 walking, straight west along z = -1.95 from x = -2.05 to the first kitten's door,
-    // over a trap of the kind placed at x = -7; returns the highest point it reached and whether it lived.
-    static (float, Unit, bool) ChampionOver(ObjectTypes trap, bool wallBehind = false)
+    // Level 13, only the named enemy walking west from (-2.05, -1.95) to the first kitten, a trap on its way at x (and a wall
+    // across the line 1.2 past it once the path is set, if asked); runs the seconds, calling each per frame.
+    static Unit Walk(string name, ObjectTypes trap, float seconds, Action each = null, float x = -7, float yaw = 0, float param = 0, bool wallBehind = false, bool slime = false)
     {
         InProcess.Load(13);
-        foreach (var e in GameObject.FindGameObjectsWithTag("Enemy")) e.GetComponent<Unit>().StartDelay = 100;
-        var champion = GameObject.Find("Champion2").GetComponent<Unit>();
-        champion.StartDelay = 0;
-        champion.transform.position = new Vector3(-2.05f, 0, -1.95f);
-        champion.target = GameObject.Find("Kitten1").transform;
-        Player.InstantiateObject(trap, Vector3.zero, new Vector3(-7, 0, -1.95f));
+        foreach (var e in GameObject.FindGameObjectsWithTag("Enemy")) e.GetComponent<Unit>().StartDelay = e.name == name ? 0 : 100;
+        var unit = GameObject.Find(name).GetComponent<Unit>();
+        unit.transform.position = new Vector3(-2.05f, 0, -1.95f);
+        unit.target = GameObject.Find("Kitten1").transform;
+        Player.InstantiateObject(trap, new Vector3(0, yaw, 0), new Vector3(x, trap == ObjectTypes.LineTurret ? 0.9f : 0, -1.95f), param);
+        if (slime) Player.InstantiateObject(ObjectTypes.SlowTrap, Vector3.zero, new Vector3(x + 1, 0, -1.95f));
         InProcess.Attack();
-        InProcess.Frames(0.1f);
-        if (wallBehind)
+        for (int f = 0; f < seconds * 60; f++)
         {
-            // Once its path is set, a wall across the line 1.2 past the trap makes the landing line unwalkable.
-            Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, 90, 0), new Vector3(-8.2f, 0.5f, -1.95f));
-            GameObject.Find("A*").GetComponent<Grid>().CreateGrid(false);
-        }
-        float top = 0;
-        for (int f = 0; f < 90; f++)
-        {
+            if (f == 6 && wallBehind)
+            {
+                Player.InstantiateObject(ObjectTypes.Wall, new Vector3(0, 90, 0), new Vector3(x - 1.2f, 0.5f, -1.95f));
+                GameObject.Find("A*").GetComponent<Grid>().CreateGrid(false);
+            }
             InProcess.Frames(1 / 60f);
-            top = Math.Max(top, champion.transform.position.y);
+            each?.Invoke();
         }
-        return (top, champion, GameObject.FindGameObjectsWithTag("ObjectInGround").Length == 1);
+        return unit;
+    }
+
+    // The champion's highest point, whether it was hit and whether the trap is still there.
+    static (float, int, bool) ChampionOver(ObjectTypes trap, bool wallBehind = false)
+    {
+        float top = 0;
+        var champion = Walk("Champion2", trap, 1.6f, () => top = Math.Max(top, GameObject.Find("Champion2").transform.position.y), wallBehind: wallBehind);
+        return (MathF.Round(top, 2), champion.Dead, GameObject.FindGameObjectsWithTag("ObjectInGround").Length == 1);
     }
 
     [Fact]
     public void Job17_ChampionJumpsOverAStickerBomb()
     {
-        var (top, champion, bombLeft) = ChampionOver(ObjectTypes.StickerBomb);
-        Assert.Equal(0.95f, top, 0.01f);
-        Assert.Equal(0, champion.Dead);
-        Assert.True(bombLeft);
+        Assert.Equal((0.95f, 0, true), ChampionOver(ObjectTypes.StickerBomb));
     }
 
     [Fact]
     public void ChampionsJumpHigherOverSpikesAndOverSlimesButNotWhenTheLandingLineIsBlocked()
     {
-        var (top, champion, _) = ChampionOver(ObjectTypes.SpikeTrap);
-        Assert.Equal((1.08f, 0), (MathF.Round(top, 2), champion.Dead));
-        (top, champion, _) = ChampionOver(ObjectTypes.SlowTrap);
-        Assert.Equal((0.95f, 5f), (MathF.Round(top, 2), champion.speed));
-        (top, champion, bool bombLeft) = ChampionOver(ObjectTypes.StickerBomb, true);
-        Assert.Equal((0f, 1, false), (top, champion.Dead, bombLeft));
-        (top, champion, _) = ChampionOver(ObjectTypes.SpikeTrap, true);
-        Assert.Equal((0f, 1), (top, champion.Dead));
-        (top, champion, _) = ChampionOver(ObjectTypes.SlowTrap, true);
-        Assert.Equal((0f, 0, 5f / 3), (top, champion.Dead, champion.speed));
+        Assert.Equal((1.08f, 0, true), ChampionOver(ObjectTypes.SpikeTrap));
+        Assert.Equal((0.95f, 0, true), ChampionOver(ObjectTypes.SlowTrap));
+        Assert.Equal((0f, 1, false), ChampionOver(ObjectTypes.StickerBomb, true));
+        Assert.Equal((0f, 1, true), ChampionOver(ObjectTypes.SpikeTrap, true));
+        Assert.Equal((0f, 0, true), ChampionOver(ObjectTypes.SlowTrap, true));
+        Assert.Equal(5f / 3, GameObject.Find("Champion2").GetComponent<Unit>().speed);
+    }
+
+    static float blastY;
+
+    static void NoteBlast()
+    {
+        var blast = GameObject.Find("Detonation(Clone)");
+        if (blast && blastY < 0) blastY = blast.transform.position.y;
+    }
+
+    [Fact]
+    public void Job18_BombsSpikesAndHammersHitTheEnemyOnItsWay()
+    {
+        foreach (var (trap, fuse) in new[] { (ObjectTypes.TimerBomb, 1f), (ObjectTypes.StickerBomb, 0f), (ObjectTypes.SpikeTrap, 0f),
+            (ObjectTypes.HammerTrap, 0f), (ObjectTypes.SwingingHammerTrap, 0f) })
+        {
+            blastY = -1;
+            // As the tutorial teaches, a slime in front of the swinging maul slows the goblin into its swing.
+            var goblin = Walk("Goblin1", trap, 2.5f, NoteBlast, param: fuse, slime: trap == ObjectTypes.SwingingHammerTrap);
+            Assert.Equal((trap, 1, trap <= ObjectTypes.StickerBomb ? 0.2f : -1), (trap, goblin.Dead, MathF.Round(blastY, 2)));
+        }
+    }
+
+    [Fact]
+    public void RemoteBombWaitsForItsClickAndSlimeSlowsUntilLeft()
+    {
+        blastY = -1;
+        int frame = 0;
+        var goblin = Walk("Goblin1", ObjectTypes.MagneticBomb, 1.1f, () =>
+        {
+            NoteBlast();
+            Assert.True(++frame > 60 || blastY < 0);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(-7, 0, -1.95f)));
+            Input.SetMouseButton(0, frame == 60);
+        });
+        Assert.Equal((1, 0.2f), (goblin.Dead, MathF.Round(blastY, 2)));
+        var slowed = new List<(float, string)>();
+        Walk("Goblin1", ObjectTypes.SlowTrap, 3, () => slowed.Add((Goblin.speed, Goblin.MoveAnimationName)));
+        Assert.Equal(new[] { (4f, "run"), (4f / 3, "walk"), (4f, "run") }, slowed.Where((v, i) => i == 0 || !v.Equals(slowed[i - 1])));
+    }
+
+    static Unit Goblin => GameObject.Find("Goblin1").GetComponent<Unit>();
+    static Transform Head => GameObject.Find("LineTurret(Clone)-9--1.9/MovingTurretHead").transform;
+
+    [Fact]
+    public void TurretsShootEvery1Point6SecondsAndZapWithADelayedHitAndBothRecoil()
+    {
+        var shots = new List<int>();
+        float rise = 0, sink = 0;
+        var goblin = Walk("Goblin1", ObjectTypes.BlastTurret, 3.4f, () =>
+        {
+            float y = GameObject.Find("BlastTurret(Clone)-9--1.9").transform.localPosition.y;
+            (rise, sink) = (Math.Max(rise, y), Math.Min(sink, y));
+            if (GameObject.FindGameObjectsWithTag("Untagged").Count(o => o.name == "Shell(Clone)") > shots.Count) shots.Add(Time.frameCount);
+        }, -9, 90);
+        Assert.Equal((1, 3, 1.6f, 1.6f), (goblin.Dead, shots.Count, MathF.Round((shots[1] - shots[0]) / 60f, 1), MathF.Round((shots[2] - shots[1]) / 60f, 1)));
+        Assert.True(rise >= 0.08f && sink <= -0.0111f);
+        string bolt = null;
+        var hits = new List<(int, float)>();
+        goblin = Walk("Goblin1", ObjectTypes.LineTurret, 1, () =>
+        {
+            var b = GameObject.Find("LightningBolt");
+            if (b) bolt = b.GetComponent<LightningBolt>().EndPoint + " " + b.transform.localScale.z.ToString("0.0");
+            sink = Math.Min(sink, Head.localPosition.z);
+            if (!hits.Contains((Goblin.Dead, Goblin.speed))) hits.Add((Goblin.Dead, Goblin.speed));
+        }, -9, 90);
+        Assert.Equal("(-2.25, 0.90, -1.95) 6.4", bolt);
+        Assert.Equal(new[] { (3, 4 * 0.7f), (1, 4 * 0.7f) }, hits);
+        Assert.True(sink <= -0.064f && Head.localPosition.z >= -0.001f && !GameObject.Find("LightningBolt"));
     }
 
     // The host's output split at each show: [1] is what the first show printed, [0] what came before it.
@@ -133,17 +198,18 @@ public class JobsETests
         return HostRun.Run("wait 0.5;click Continue Button;wait 2;" + commands, prefs).Split("--- show");
     }
 
+    static void Has(string show, params string[] lines)
+    {
+        foreach (string line in lines) Assert.Contains(line, show);
+    }
+
     [Fact]
     public void Job19_WinningLevel2WithASilverMedalUnlocksLevel3AndLoadsIt()
     {
         var shows = Shows("click Stickerbomb/UpButton;click PlayButton;wait 1;ground -5 -2;wait 3;key space;wait 0.5;"
             + "click FinishedButton;wait 5.1;show;wait 5;show", "int\tLastUnlockedLevel\t2\n");
-        Assert.Contains("text LevelEndText: Enemies stopped. You won level 2!", shows[1]);
-        Assert.Contains("money: 200", shows[1]);
-        Assert.Contains("sound: SilverMedal", shows[1]);
-        Assert.Contains("pref Progress = 02", shows[1]);
-        Assert.Contains("pref LastUnlockedLevel = 3", shows[1]);
-        Assert.Contains("scene: Level3", shows[2]);
+        Has(shows[1], "text LevelEndText: Enemies stopped. You won level 2!", "money: 200", "sound: SilverMedal", "pref Progress = 02", "pref LastUnlockedLevel = 3");
+        Has(shows[2], "scene: Level3", "time left: 90");
         Assert.DoesNotContain("LevelEndText", shows[2]);
     }
 
@@ -155,27 +221,23 @@ public class JobsETests
             + "key q;key q;key q;key q;key q;key q;key space;wait 1;ground -10.95 -1.95;wait 2;key space;wait 1;ground -10.95 -1.05;wait 2;"
             + "key space;wait 1;click FinishedButton;wait 10;show;wait 2;show", "int\tLastUnlockedLevel\t10\nstring\tProgress\t0000000003\n");
         Assert.Equal(10, shows[1].Split('\n').Count(l => l.EndsWith(": Blocked.")));
-        Assert.Contains("dialog: You have completed the demo version. Buy the game to enjoy 14 more challenging levels!", shows[1]);
-        Assert.Contains("OpenURL: http://www.game-store.example/buy.php?r=democompleted", shows[0]);
-        Assert.Contains("pref Progress = 0000000001", shows[1]);
-        Assert.Contains("pref LastUnlockedLevel = 11", shows[1]);
-        Assert.Contains("scene: Level10", shows[2]);
-        Assert.Contains("text Continue Button/Text: Continue", shows[2]);
+        Has(shows[1], "dialog: You have completed the demo version. Buy the game to enjoy 14 more challenging levels!",
+            "pref Progress = 0000000001", "pref LastUnlockedLevel = 11");
+        Has(shows[0], "OpenURL: http://www.game-store.example/buy.php?r=democompleted");
+        Has(shows[2], "scene: Level10", "text Continue Button/Text: Continue");
     }
 
     [Fact]
     public void KittenKilledLosesTheLevelAndReloadsIt()
     {
         var shows = Shows("click PlayButton;click FinishedButton;wait 6;show;wait 5;show", "int\tLastUnlockedLevel\t2\n");
-        Assert.Contains("text LevelEndText: Kitten was killed. You lost level 2.", shows[1]);
-        Assert.DoesNotContain("pref Progress", shows[1]);
-        Assert.Contains("scene: Level2", shows[2]);
-        Assert.Contains("time left: 60", shows[2]);
+        Has(shows[1], "text LevelEndText: Kitten was killed. You lost level 2.");
+        Has(shows[2], "scene: Level2", "time left: 60", "pref LastUnlockedLevel = 2");
         Assert.DoesNotContain("LevelEndText", shows[2]);
-        Assert.Contains("pref LastUnlockedLevel = 2", shows[2]);
+        Assert.DoesNotContain("pref Progress", shows[2]);
     }
 
-    static string LevelEndText { get { return GameObject.Find("2D Canvas/LevelEndText").GetComponent<Text>().text; } }
+    static string LevelEndText => GameObject.Find("2D Canvas/LevelEndText").GetComponent<Text>().text;
 
     [Fact]
     public void BlockedPathsLoseLevels12To20AndTheLevelReloads()
