@@ -153,4 +153,23 @@ public class JobsATests
         Assert.Single(Found(s[4], "VsyncCheckMark"));
         Assert.Empty(Found(s[5], "VsyncCheckMark"));
     }
+    // Built in the test process: the menu has no button above 10, so the gate is reached through the menu's own LoadLevel.
+    [Fact]
+    public void MainMenu_LevelAbove10OpensTheBuyPageAndLoadsNothing()
+    {
+        LoadingScreen.ShouldLoadMainMenu = true;
+        InProcess.Load(1);
+        var printed = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(printed);
+        try
+        {
+            UnityEngine.GameObject.Find("Mainmenu").GetComponent<Mainmenu>().LoadLevel(11);
+            InProcess.Frames(3);
+        }
+        finally { Console.SetOut(console); }
+        Assert.Contains("OpenURL: ", printed.ToString());
+        Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.True(Mainmenu.On);
+    }
 }
