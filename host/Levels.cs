@@ -70,11 +70,7 @@ public static class Levels
         ZombiePrefab = Prefab(Zombie("Zombie", 0, 0, null));
     }
 
-    static GameObject Prefab(GameObject go)
-    {
-        Engine.MarkPrefab(go);
-        return go;
-    }
+    static GameObject Prefab(GameObject go) => UiPrefabs.Prefab(go);
 
     static void Material(GameObject go, Color color)
     {
@@ -188,7 +184,6 @@ public static class Levels
         grid.gridWorldSize = new Vector2(width, depth);
         grid.nodeRadius = 0.15f;
         grid.unwalkableMask = LayerMask.GetMask("Unwalkable");
-        grid.GridTransform = astar.transform;
         astar.AddComponent<Pathfinding>();
         astar.AddComponent<PathRequestManager>();
     }

@@ -168,7 +168,7 @@ public static class Program
             var w = Dialog.Script.DialogInstance.transform.Find("Dialog Canvas/DialogWindow");
             if (w) Console.WriteLine("dialog box: " + w.GetComponent<RectTransform>().sizeDelta.x.ToString("0", CultureInfo.InvariantCulture) + "x"
                 + w.GetComponent<RectTransform>().sizeDelta.y.ToString("0", CultureInfo.InvariantCulture) + " alpha "
-                + w.GetChild(0).GetComponent<CanvasRenderer>().GetAlpha().ToString("0.00", CultureInfo.InvariantCulture));
+                + F(w.GetChild(0).GetComponent<CanvasRenderer>().GetAlpha()));
         }
         foreach (var go in GameObject.SceneObjects)
             if (go.activeInHierarchy)
@@ -181,8 +181,8 @@ public static class Program
         if (item) Console.WriteLine("item: " + item.GetComponent<Text>().text);
         foreach (var tag in new[] { "Player", "Enemy", "Protected" })
             foreach (var unit in GameObject.FindGameObjectsWithTag(tag))
-                Console.WriteLine(tag.ToLowerInvariant() + " " + unit.name + " at " + unit.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture)
-                    + " " + unit.transform.position.z.ToString("0.00", CultureInfo.InvariantCulture)
+                Console.WriteLine(tag.ToLowerInvariant() + " " + unit.name + " at " + F(unit.transform.position.x)
+                    + " " + F(unit.transform.position.z)
                     + (unit.GetComponent<Unit>() && tag == "Enemy" ? " dead " + unit.GetComponent<Unit>().Dead : ""));
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         Console.WriteLine("screen: " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? "" : " windowed"));

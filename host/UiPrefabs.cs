@@ -32,7 +32,7 @@ public static class UiPrefabs
         MainMenu = Prefab(MakeMainMenu());
     }
 
-    static GameObject Prefab(GameObject go)
+    internal static GameObject Prefab(GameObject go)
     {
         Engine.MarkPrefab(go);
         return go;

@@ -94,13 +94,11 @@ namespace UnityEngine
         public int width;
         public int height;
         public int refreshRate;
-
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     public static class Screen
     {
-        static Resolution[] available = List(640, 480, 60, 720, 480, 60, 720, 576, 50, 800, 600, 60, 800, 600, 75, 1024, 768, 60,
+        static readonly Resolution[] available = List(640, 480, 60, 720, 480, 60, 720, 576, 50, 800, 600, 60, 800, 600, 75, 1024, 768, 60,
             1024, 768, 75, 1152, 864, 75, 1176, 664, 60, 1280, 600, 60, 1280, 720, 60, 1280, 768, 60, 1280, 800, 60, 1280, 960, 60,
             1280, 1024, 60, 1280, 1024, 75, 1360, 768, 60, 1366, 768, 60, 1440, 900, 60, 1600, 900, 60, 1600, 1024, 60, 1680, 1050, 60,
             1920, 1080, 60);
@@ -118,8 +116,6 @@ namespace UnityEngine
             Screen.height = height;
             fullScreen = fullscreen;
         }
-
-        public static void SetAvailableResolutions(Resolution[] list) => available = (Resolution[])list.Clone();
 
         static Resolution[] List(params int[] v)
         {

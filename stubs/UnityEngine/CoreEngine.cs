@@ -25,7 +25,7 @@ namespace UnityEngine
     public static class Engine
     {
         sealed class SceneInfo { public string name; public Action builder; public int buildIndex; }
-        sealed class PendingLoad { public SceneInfo scene; public LoadSceneMode mode; public AsyncOperation operation; public double at; }
+        sealed class PendingLoad { public SceneInfo scene; public LoadSceneMode mode; public double at; }
 
         static readonly List<SceneInfo> scenes = new List<SceneInfo>();
         static readonly List<PendingLoad> loads = new List<PendingLoad>();
@@ -111,7 +111,6 @@ namespace UnityEngine
                 PendingLoad load = loads[i];
                 loads.RemoveAt(i);
                 LoadNow(load.scene, load.mode);
-                load.operation.isDone = true;
             }
         }
 
@@ -123,9 +122,8 @@ namespace UnityEngine
                 Console.Error.WriteLine("Scene '" + (name ?? buildIndex.ToString()) + "' couldn't be loaded: it is not registered.");
                 return null;
             }
-            var load = new PendingLoad { scene = scene, mode = mode, operation = new AsyncOperation(), at = now + delay };
-            loads.Add(load);
-            return load.operation;
+            loads.Add(new PendingLoad { scene = scene, mode = mode, at = now + delay });
+            return new AsyncOperation();
         }
 
         static void LoadNow(SceneInfo scene, LoadSceneMode mode)

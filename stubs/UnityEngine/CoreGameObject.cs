@@ -14,8 +14,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -42,9 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return active; } }
-
         public bool activeInHierarchy
         {
             get
@@ -61,8 +56,6 @@ namespace UnityEngine
             active = value;
             Engine.Sync(this);
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public T GetComponent<T>()
         {

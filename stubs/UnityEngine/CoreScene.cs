@@ -1,10 +1,7 @@
 // Stand-in for the Unity engine API (not the engine itself): SceneManager, Scene, LoadSceneMode, AsyncOperation.
 namespace UnityEngine
 {
-    public class AsyncOperation
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class AsyncOperation { }
 }
 
 namespace UnityEngine.SceneManagement

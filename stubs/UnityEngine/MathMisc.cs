@@ -47,7 +47,6 @@ namespace UnityEngine
                 }
             }
         }
-
     }
 
     public struct Color32

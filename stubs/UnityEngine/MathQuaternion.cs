@@ -52,7 +52,6 @@ namespace UnityEngine
             return d >= 360f ? 0f : d;
         }
 
-
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             if (forward.sqrMagnitude < 1e-12f) return identity;

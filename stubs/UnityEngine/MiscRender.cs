@@ -33,8 +33,7 @@ namespace UnityEngine
 
         public static void End() { mode = -1; }
         public static void Color(Color c) { }
-        public static void Vertex(Vector3 v) { if (mode == LINES) drawn.Add(v); }
-        public static void Vertex3(float x, float y, float z) { Vertex(new Vector3(x, y, z)); }
+        public static void Vertex3(float x, float y, float z) { if (mode == LINES) drawn.Add(new Vector3(x, y, z)); }
     }
 
     public class Shader : Object
@@ -80,7 +79,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material sharedMaterial;
-        public bool enabled = true;
         bool ownMaterial;
 
         public Material material
@@ -109,10 +107,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
     }
 
     public static class Gizmos

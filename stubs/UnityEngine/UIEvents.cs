@@ -17,7 +17,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
 
         public void Invoke()
         {
@@ -28,7 +27,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -44,22 +42,15 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public class EventSystem : MonoBehaviour
     {
         public static bool PointerOverGameObject;
         static EventSystem active;
-
-        public GameObject currentSelectedGameObject { get; private set; }
 
         public static EventSystem current
         {
@@ -74,11 +65,10 @@ namespace UnityEngine.EventSystems
                 }
                 return null;
             }
-            set { active = value; }
         }
 
         public bool IsPointerOverGameObject() { return PointerOverGameObject; }
 
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
     }
 }
