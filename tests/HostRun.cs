@@ -23,13 +23,6 @@ public static class HostRun
         process.WaitForExit();
         return output + error.Result;
     }
-
-    public static string Prefs(string output, string key)
-    {
-        foreach (string line in output.Split('\n'))
-            if (line.StartsWith("pref " + key + " = ")) return line.Substring(key.Length + 8).Trim();
-        return null;
-    }
 }
 
 // The game in the test process, for levels the host must not load: the loading screen and Level1..Level25 at build
