@@ -280,7 +280,7 @@ public class Main : MonoBehaviour
             }
             else
             {
-                aud.volume *= Settings.SoundsVolume;
+                aud.volume = Canvas2DPrefab.GetComponents<AudioSource>()[Array.IndexOf(AudioClips, aud)].volume * Settings.SoundsVolume;
             }
         }
         TimeLeftText = trLeftTopText.GetComponent<Text>();

@@ -29,9 +29,9 @@ public class JobsFTests
     [Fact]
     public void Job06_LevelStart()
     {
-        string o = Run("wait 1;inspect 2D Canvas;click Level3;wait 0.5;inspect Fade;wait 1;inspect Fade;wait 1;inspect Fade;show;" +
+        string o = Run("wait 1;inspect 2D Canvas;click Level3;wait 0.5;inspect Fade;wait 1;inspect Fade;wait 1;inspect Fade;show;inspect 2D Canvas;" +
             "inspect Main Camera;key escape;wait 3;click Level9;wait 3;show", Unlocked + "9\nstring\tOptions\t0.5*0.25*True*2\nstring\tLevel9\tx\n");
-        Assert.Equal(0.25f, N(Inspected(o, "2D Canvas")[0], "volume"));
+        Assert.All(Inspected(o, "2D Canvas"), canvas => Assert.Equal(0.25f, N(canvas, "volume")));
         var fade = Inspected(o, "Fade");
         Assert.InRange(N(fade[0], "colour", 3), 0.1f, 0.9f);
         Assert.InRange(N(fade[1], "colour", 3), 0.1f, 0.9f);
