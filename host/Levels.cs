@@ -102,16 +102,28 @@ public static class Levels
         return go;
     }
 
+    // The swinging maul hangs from the top of its frame: at the bottom of its swing the head, wide across the swing,
+    // passes just above the ground. The children left on the ground stand there in either kind.
     static GameObject HammerTrap(string name, bool swinging)
     {
-        var go = Make.Obj(name);
-        Make.Box(go, 0.4f, 0.4f, 1.2f, false, 0.6f);
+        float pivot = swinging ? 1.5f : 0;
+        var go = Make.Obj(name, null, 0, pivot, 0);
+        var reach = Make.Obj("Reach", go, 0, 0, 0, "ColliderEnabler", "Ignore Raycast");
+        if (swinging)
+        {
+            Make.Box(go, 1.6f, 0.8f, 0.5f, false, 1);
+            Make.Box(reach, 3, 3, 3, true);
+        }
+        else
+        {
+            Make.Box(go, 0.4f, 0.4f, 1.2f, false, 0.6f);
+            Make.Box(reach, 2.4f, 1, 2.4f, true, 0.5f);
+        }
         Make.Audio(go, "Smash", 0.5f);
         if (swinging) go.AddComponent<SwingingHammerTrap>();
         else go.AddComponent<global::HammerTrap>();
-        Make.Box(Make.Obj("unwalkablebox", go, 0, 0.25f, 0, null, "Unwalkable"), 0.6f, 0.5f, 0.6f);
-        Make.Box(Make.Obj("MetalPole", go, 0, 0.75f, 0), 0.1f, 1.5f, 0.1f);
-        Make.Box(Make.Obj("Reach", go, 0, 0, 0, "ColliderEnabler", "Ignore Raycast"), 2.4f, 1, 2.4f, true, 0.5f);
+        Make.Box(Make.Obj("unwalkablebox", go, 0, 0.25f - pivot, 0, null, "Unwalkable"), 0.6f, 0.5f, 0.6f);
+        Make.Box(Make.Obj("MetalPole", go, 0, 0.75f - pivot, 0), 0.1f, 1.5f, 0.1f);
         return go;
     }
 
@@ -155,7 +167,8 @@ public static class Levels
         var cam = Make.Obj("Main Camera", null, 0, 12, -7, "MainCamera");
         cam.transform.rotation = Quaternion.Euler(60, 0, 0);
         cam.AddComponent<Camera>();
-        Make.Audio(cam, "Music", 120);
+        var music = Make.Audio(cam, "Music", 120);
+        music.playOnAwake = music.loop = true;
         cam.AddComponent<RecordGifMaterial>();
         var main = cam.AddComponent<Main>();
         main.MainMenuPrefab = UiPrefabs.MainMenu;

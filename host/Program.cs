@@ -46,7 +46,11 @@ public static class Program
             case "click": Click(string.Join(" ", a, 1, a.Length - 1)); break;
             case "ground": Ground(Number(a[1]), Number(a[2]), a.Length > 3 ? int.Parse(a[3]) : 0); break;
             case "mouse": Input.SetMousePosition(new Vector3(Number(a[1]), Number(a[2]), 0)); EventSystem.PointerOverGameObject = false; Frames(1); break;
-            case "scroll": Input.SetScroll(new Vector2(0, Number(a[1]))); Frames(1); break;
+            case "scroll":
+                Input.SetScroll(new Vector2(0, Number(a[1])));
+                if (a.Length > 2) Key(string.Join(" ", a, 2, a.Length - 2), 1f / 60);
+                else Frames(1);
+                break;
             case "slider": Find(name).GetComponent<Slider>().value = Number(last); Frames(1); break;
             case "dropdown": Find(name).GetComponent<Dropdown>().value = int.Parse(last); Frames(1); break;
             case "screen": Screen.SetResolution(int.Parse(a[1]), int.Parse(a[2]), Screen.fullScreen); Frames(1); break;

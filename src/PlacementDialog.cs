@@ -229,9 +229,7 @@ public class PlacementDialog : MonoBehaviour
             }
 
 
-            // Route slider changes to the player's object parameter.
             TheSlider.onValueChanged.RemoveAllListeners(); // The listeners are removed so the value isn't changed twice.
-            TheSlider.onValueChanged.AddListener(Script.SliderAdjustObjectParameter);
 
 
 
@@ -261,6 +259,10 @@ public class PlacementDialog : MonoBehaviour
                 // 24 positions of 15 degrees each.
                 TheSlider.value = PlayerController.PlantedRotation / 15f;
             }
+
+
+            // Route slider changes to the player's object parameter, once the limits and the held value are set.
+            TheSlider.onValueChanged.AddListener(Script.SliderAdjustObjectParameter);
         }
         else
         {

@@ -26,7 +26,8 @@ public static class HostRun
 }
 
 // The game in the test process, for levels the host must not load: the loading screen and Level1..Level25 at build
-// indexes 0..25 (Main reads the level from the index) and the shop by name, registered once; Load starts a level afresh.
+// indexes 0..25 (Main reads the level from the index) and the shop last, as in the host, registered once; Load starts
+// a level afresh.
 public static class InProcess
 {
     static bool registered;
@@ -44,7 +45,7 @@ public static class InProcess
                 int n = i;
                 UnityEngine.Engine.AddScene("Level" + n, () => Levels.Build(n), true);
             }
-            UnityEngine.Engine.AddScene("Inventory", UiScenes.Inventory, false);
+            UnityEngine.Engine.AddScene("Inventory", UiScenes.Inventory, true);
         }
         // The kept UI goes too (with any fade still running on it): Main makes it afresh.
         foreach (string kept in new[] { "2D Canvas", "UIOnTopOfUnits", "PlacementDialog" })

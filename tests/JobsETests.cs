@@ -53,7 +53,7 @@ public class JobsETests
     }
 
     [Fact]
-    public void GraveyardsSpawn30And70ZombiesAimAtThePlayerOn16AndOthersDrawNoBorder()
+    public void GraveyardsSpawn30And70ZombiesAimAtThePlayerOn16AndOthersDrawNoBorderAndAWon24LoadsLevel25()
     {
         InProcess.Load(16);
         Assert.Equal(60, Main.TimeLeft);
@@ -64,9 +64,17 @@ public class JobsETests
         foreach (var (level, zombies) in new[] { (21, 30), (24, 70) })
         {
             InProcess.Load(level);
+            WallUpKittens();
             InProcess.Attack();
             Assert.Equal(zombies, Main.EnemiesLeft);
         }
+        // Level 24's zombies all stop blocked at the walls, so it is won and level 25 follows; none errs as it spawns.
+        var errors = new System.IO.StringWriter();
+        var error = Console.Error;
+        Console.SetError(errors);
+        InProcess.Frames(40);
+        Console.SetError(error);
+        Assert.Equal(("Level25", ""), (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, errors.ToString()));
         InProcess.Load(13);
         InProcess.Attack();
         InProcess.Frames(1 / 60f);

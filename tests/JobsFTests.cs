@@ -38,6 +38,7 @@ public class JobsFTests
         Assert.Contains(" off ", fade[2]);
         var shows = o.Split("--- show");
         Assert.Contains("text TimeLeft: Time left: 90\n", shows[1]);
+        Assert.Contains("sound: Music", shows[1]);
         Assert.DoesNotContain("SaveButton", shows[1]);
         var cam = Inspected(o, "Main Camera")[0];
         Assert.True(N(cam, "at", 1) < 12, cam);
@@ -55,6 +56,7 @@ public class JobsFTests
         Assert.True(N(Inspected(o, "Main Camera")[0], "at", 1) > 12);
         Assert.Equal(0f, N(Inspected(o, "Kitten1")[0], "volume"));
         Assert.DoesNotContain("LoadButton", o);
+        Assert.DoesNotContain("sound: Music", o);
     }
 
     [Fact]
@@ -62,7 +64,8 @@ public class JobsFTests
     {
         string o = Run("wait 1;click Level10;wait 3;inspect Main Camera;inspect TextOnTop;hold [-] 0.5;inspect Main Camera;inspect TextOnTop;" +
             "hold [+] 1.1;hold [3] 0.5;inspect Main Camera;mouse 0 360;wait 2;inspect Main Camera;wait 1;inspect Main Camera;mouse 640 360;" +
-            "hold [8] 2;inspect Main Camera;key [5];inspect Main Camera;screen 1920 800;inspect Main Camera", Unlocked + "10\n");
+            "hold [8] 2;inspect Main Camera;key [5];inspect Main Camera;screen 1920 800;inspect Main Camera;scroll -4 left shift;inspect Main Camera",
+            Unlocked + "10\n");
         var cam = Inspected(o, "Main Camera");
         var text = Inspected(o, "TextOnTop");
         Assert.Equal(12f, N(cam[0], "at", 1));
@@ -75,6 +78,7 @@ public class JobsFTests
         Assert.True(N(cam[5], "at", 2) > -7 && N(cam[5], "at", 2) < 5);
         Assert.Equal("0.00 12.00 -7.00 tilt 60.00", string.Join(" ", cam[6].Split(' ').Skip(4).Take(5)));
         Assert.True(N(cam[7], "at", 1) < 12);
+        Assert.Equal(1.2f, N(cam[8], "at", 1) - N(cam[7], "at", 1), 2);
     }
 
     [Fact]

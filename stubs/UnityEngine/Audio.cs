@@ -15,11 +15,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop;
+        public bool loop, playOnAwake;
         public float pitch = 1f;
         public float time;
         float vol = 1f, delay;
-        bool playing;
+        bool playing, wasActive;
 
         public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
         public bool isPlaying { get { return playing && enabled && gameObject.activeInHierarchy; } }
@@ -32,6 +32,13 @@ namespace UnityEngine
             if (playing) time = 0f;
             playing = true;
             this.delay = delay;
+        }
+
+        // A play-on-awake source starts when its object becomes active.
+        internal void Activate(bool active)
+        {
+            if (active && !wasActive && playOnAwake) Play();
+            wasActive = active;
         }
 
         public void Stop()

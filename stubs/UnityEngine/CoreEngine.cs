@@ -79,11 +79,12 @@ namespace UnityEngine
             {
                 fixedNow += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                StartPending();
                 foreach (var mb in Behaviours()) if (mb.live && mb.started) Call(mb, "FixedUpdate", null);
                 Physics.Step();
             }
             Time.deltaTime = dt;
-            foreach (var mb in Behaviours()) if (mb.live && !mb.started) { mb.started = true; Call(mb, "Start", null); }
+            StartPending();
             foreach (var mb in Behaviours()) if (mb.live && mb.started) Call(mb, "Update", null);
             foreach (var mb in Behaviours())
                 if (mb.routines != null)
@@ -112,6 +113,12 @@ namespace UnityEngine
                 loads.RemoveAt(i);
                 LoadNow(load.scene, load.mode);
             }
+        }
+
+        // Start runs once, before a behaviour's first fixed step or update.
+        static void StartPending()
+        {
+            foreach (var mb in Behaviours()) if (mb.live && !mb.started) { mb.started = true; Call(mb, "Start", null); }
         }
 
         internal static AsyncOperation QueueLoad(int buildIndex, string name, LoadSceneMode mode, float delay = 0)
@@ -169,6 +176,7 @@ namespace UnityEngine
                         Wake(mb);
                         if (!go.activeInHierarchy) StopRoutines(mb);
                     }
+                    else if (c is AudioSource source) source.Activate(!Building && !go.prefab && !go.destroyed && go.activeInHierarchy);
         }
 
         internal static void Wake(MonoBehaviour mb)
