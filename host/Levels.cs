@@ -109,19 +109,19 @@ public static class Levels
         float pivot = swinging ? 1.5f : 0;
         var go = Make.Obj(name, null, 0, pivot, 0);
         var reach = Make.Obj("Reach", go, 0, 0, 0, "ColliderEnabler", "Ignore Raycast");
+        Make.Audio(go, "Smash", 0.5f);
         if (swinging)
         {
             Make.Box(go, 1.6f, 0.8f, 0.5f, false, 1);
             Make.Box(reach, 3, 3, 3, true);
+            go.AddComponent<SwingingHammerTrap>();
         }
         else
         {
             Make.Box(go, 0.4f, 0.4f, 1.2f, false, 0.6f);
             Make.Box(reach, 2.4f, 1, 2.4f, true, 0.5f);
+            go.AddComponent<global::HammerTrap>();
         }
-        Make.Audio(go, "Smash", 0.5f);
-        if (swinging) go.AddComponent<SwingingHammerTrap>();
-        else go.AddComponent<global::HammerTrap>();
         Make.Box(Make.Obj("unwalkablebox", go, 0, 0.25f - pivot, 0, null, "Unwalkable"), 0.6f, 0.5f, 0.6f);
         Make.Box(Make.Obj("MetalPole", go, 0, 0.75f - pivot, 0), 0.1f, 1.5f, 0.1f);
         return go;
