@@ -383,8 +383,9 @@ public static class Levels
         Limb(g, "Goblin_armature/Hips_ctrl/spine_1/Upper_leg.R/Bottom_leg.R/Foot.R/Toe.R", 0.4f);
         Weapon(g, "Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.L/Upper_arm.L/Bottom_arm.L/Hand.L/Weapon_bone.L/WeaponCollider", 3);
         Weapon(g, "Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.R/Upper_arm.R/Bottom_arm.R/Hand.R/Weapon_bone.R/WeaponCollider", 3);
-        foreach (var part in new[] { "Neck/Head", "Clavicle.L/Upper_arm.L", "Clavicle.L/Bottom_arm.L", "Clavicle.R/Upper_arm.R", "Clavicle.R/Bottom_arm.R" })
-            Limb(g, "Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/" + part, 0.15f);
+        foreach (var part in new[] { "Neck/Head", "Clavicle.L/Upper_arm.L", "Clavicle.L/Upper_arm.L/Bottom_arm.L", "Clavicle.R/Upper_arm.R",
+            "Clavicle.R/Upper_arm.R/Bottom_arm.R" })
+            Limb(g, "Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/" + part, 0.15f);
         return g;
     }
 

@@ -23,6 +23,7 @@ public class Dialog : MonoBehaviour {
 	int [] DialogQueue_Heights;
 	CrossFadeTypes [] DialogQueue_CrossFadeTypes;
 	UnityAction [] DialogQueue_OnYesClickFunctions;
+	UnityAction [] DialogQueue_OnNoClickFunctions;
 	
 	string CurrentDialogText;
 
@@ -42,6 +43,7 @@ public class Dialog : MonoBehaviour {
 		DialogQueue_Heights = new int[DialogQueueSize];
 		DialogQueue_CrossFadeTypes = new CrossFadeTypes[DialogQueueSize];
 		DialogQueue_OnYesClickFunctions = new UnityAction[DialogQueueSize];
+		DialogQueue_OnNoClickFunctions = new UnityAction[DialogQueueSize];
 		NextInDialogQueue = 0;
 	}
 	
@@ -62,7 +64,7 @@ public class Dialog : MonoBehaviour {
 				if (NextInDialogQueue == 0) return;
 				
 				// Queue contains Dialogs
-				Create(DialogQueue_Texts[0], DialogQueue_Widths[0], DialogQueue_Heights[0], false, DialogQueue_CrossFadeTypes[0], DialogQueue_OnYesClickFunctions[0], null);
+				Create(DialogQueue_Texts[0], DialogQueue_Widths[0], DialogQueue_Heights[0], false, DialogQueue_CrossFadeTypes[0], DialogQueue_OnYesClickFunctions[0], DialogQueue_OnNoClickFunctions[0]);
 				// The queue shifts left by one so index 0 is always the oldest entry.
 				for (int i = 1; i < NextInDialogQueue; i++)
 				{
@@ -71,6 +73,7 @@ public class Dialog : MonoBehaviour {
 					DialogQueue_Heights[i-1] = DialogQueue_Heights[i];
 					DialogQueue_CrossFadeTypes[i-1] = DialogQueue_CrossFadeTypes[i];
 					DialogQueue_OnYesClickFunctions[i-1] = DialogQueue_OnYesClickFunctions[i];
+					DialogQueue_OnNoClickFunctions[i-1] = DialogQueue_OnNoClickFunctions[i];
 				}
 				NextInDialogQueue--;
 			}
@@ -128,6 +131,7 @@ public class Dialog : MonoBehaviour {
 			DialogQueue_Heights[NextInDialogQueue] = theHeight;
 			DialogQueue_CrossFadeTypes[NextInDialogQueue] = theCrossFadeType;
 			DialogQueue_OnYesClickFunctions[NextInDialogQueue] = OnYesClickFunction;
+			DialogQueue_OnNoClickFunctions[NextInDialogQueue] = OnNoClickFunction;
 			NextInDialogQueue++;
 			return;
 		}

@@ -25,6 +25,6 @@ public class HammerTrap : MonoBehaviour {
 		if (Script && Script.GotHit(4)) SmashSound.Play();
 		// Units whose name contains "yclop" are pushed with a factor of 2 instead of 6, two
 		// physics steps later.
-		Script.MultiplyVelocityWithDelay(Script.name.Contains("yclop") ? 2 : 6, Time.fixedDeltaTime*2);
+		if (Script) Script.MultiplyVelocityWithDelay(Script.name.Contains("yclop") ? 2 : 6, Time.fixedDeltaTime*2);
 	}
 }

@@ -38,8 +38,8 @@ public class KittenController : MonoBehaviour
 
         anim = GetComponent<Animation>();
 
-        // Only the first kitten to run Start fills the shared tables. KittensAlive counts the
-        // objects tagged "Protected" at that moment.
+        // Only the first kitten to run Start fills the shared tables. Every kitten's Start recounts
+        // KittensAlive from the objects tagged "Protected" in the new scene.
         if(AudioStartPoints == null)
         {
             AudioStartPoints = new float[AudioParts];
@@ -64,9 +64,9 @@ public class KittenController : MonoBehaviour
             AudioEndPoints[8] = 11.0f;
             AudioStartPoints[9] = 11.0f;
             AudioEndPoints[9] = 11.6f;
-
-            KittensAlive = GameObject.FindGameObjectsWithTag("Protected").Length;
         }
+
+        KittensAlive = GameObject.FindGameObjectsWithTag("Protected").Length;
 
     }
     void Update()

@@ -1063,7 +1063,7 @@ public class Main : MonoBehaviour
                                     0f);
                                 // Clips 8 to 10 are the bronze, silver and gold landing sounds,
                                 // picked by the medal's name.
-                                if (AudioClips.Length > 7)
+                                if (AudioClips.Length > 10)
                                 {
                                     if (MovingMedal.name.Contains("Gold"))
                                     {

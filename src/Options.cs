@@ -40,8 +40,8 @@ public class Options : MonoBehaviour
 
 
         // Set previous resolution.
-        PreviousResolutionWidth = Screen.currentResolution.width;
-        PreviousResolutionHeight = Screen.currentResolution.height;
+        PreviousResolutionWidth = Screen.width;
+        PreviousResolutionHeight = Screen.height;
 
 
         // Point to this class from static object instance.
@@ -271,8 +271,8 @@ public class Options : MonoBehaviour
     public void OnResolutionChange(int theNewValue)
     {
         // Return if no change from current setting.
-        if (resolutions[theNewValue].width == Screen.currentResolution.width)
-            if (resolutions[theNewValue].height == Screen.currentResolution.height)
+        if (resolutions[theNewValue].width == Screen.width)
+            if (resolutions[theNewValue].height == Screen.height)
                 return;
 
 
@@ -335,9 +335,9 @@ public class Options : MonoBehaviour
 
 
         // The accepted resolution is the one to revert to next time.
-        PreviousResolutionWidth = Screen.currentResolution.width;
+        PreviousResolutionWidth = Screen.width;
         // Reads the resolution after the change so that a later revert returns here.
-        PreviousResolutionHeight = Screen.currentResolution.height;
+        PreviousResolutionHeight = Screen.height;
     }
 
     public void ResetResolution()

@@ -152,7 +152,7 @@ public class PlacementDialog : MonoBehaviour
             Main.MainScript.Scale2D_UI_Children(Canvas.transform, Ratio, true);
 
             AdaptedResolutionWidth = Screen.currentResolution.width;
-            DialogOriginalHeight = PlantingRect.sizeDelta.y;
+            DialogOriginalHeight *= Ratio;
             // The reduced height is rescaled again at every width change, so rounding errors can
             // build up.
             ReducedDialogHeight = Mathf.RoundToInt(ReducedDialogHeight * Ratio);

@@ -52,6 +52,10 @@ public class RecordGifMaterial : MonoBehaviour
             var name = string.Format("{0}/{1:D04} shot.png", folder, RecordedFrameCount++);
 
             Application.CaptureScreenshot(name);
+
+            RecordingTimeLeft -= Time.deltaTime;
+            if (RecordingTimeLeft <= 0f)
+                StopRecording();
         }
     }
 

@@ -46,6 +46,6 @@ public class SwingingHammerTrap : MonoBehaviour
         }
         // Enemies whose names contain "yclop" get a 2x velocity multiplier and others 6x, applied
         // two physics steps later.
-        enemy.MultiplyVelocityWithDelay(enemy.name.Contains("yclop") ? 2f : 6f, Time.fixedDeltaTime*2f);
+        if (enemy) enemy.MultiplyVelocityWithDelay(enemy.name.Contains("yclop") ? 2f : 6f, Time.fixedDeltaTime*2f);
     }
 }

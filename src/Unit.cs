@@ -91,8 +91,7 @@ public class Unit : MonoBehaviour {
 		TargetsTried = null;
 		Dead = 0;
 		JumpingYdirection = 0;
-		// Starts at -1, so MultiplyVelocityWithDelay returns early until Update sets the factor
-		// below one second of settling.
+		// -1 means no factor is pending, the only time MultiplyVelocityWithDelay sets one.
 		VelocityMultiplyFactor = -1;
 		BeStillDelay = -1;
 		PathRequested = false;
@@ -306,20 +305,20 @@ public class Unit : MonoBehaviour {
 						BodyPartSwingingStopped = true;
 						// Used only as a probe for the Goblin rig. The limb paths below are looked
 						// up unchecked once it exists.
-						Transform Atrans = _transform.Find ("Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/Neck/Head");
+						Transform Atrans = _transform.Find ("Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Neck/Head");
 						if (Atrans) {
 							StopRigidBody(Atrans);
 
-							Atrans = _transform.Find ("Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.L/Upper_arm.L");
+							Atrans = _transform.Find ("Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.L/Upper_arm.L");
 							StopRigidBody(Atrans);
 
-							Atrans = _transform.Find ("Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.L/Bottom_arm.L");
+							Atrans = _transform.Find ("Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.L/Upper_arm.L/Bottom_arm.L");
 							StopRigidBody(Atrans);
 
-							Atrans = _transform.Find ("Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.R/Upper_arm.R");
+							Atrans = _transform.Find ("Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.R/Upper_arm.R");
 							StopRigidBody(Atrans);
 
-							Atrans = _transform.Find ("Goblin_armature/Head/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.R/Bottom_arm.R");
+							Atrans = _transform.Find ("Goblin_armature/Hips_ctrl/spine_1/spine_2/spine_3/Clavicle.R/Upper_arm.R/Bottom_arm.R");
 							StopRigidBody(Atrans);
 						} else if (name.StartsWith ("Champion")) {
 							// Champion's head is stop flying at the same time as the rest of the body so that
@@ -635,12 +634,12 @@ public class Unit : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Has an effect only during the last settling second after a hit, when the factor is no longer
-	/// -1.
+	/// Has no effect while a factor is pending, including the last settling second after a hit,
+	/// when Update sets 0.9.
 	/// </summary>
 	public void MultiplyVelocityWithDelay(float theFactor, float theDelay)
 	{
-		if (VelocityMultiplyFactor == -1)
+		if (VelocityMultiplyFactor != -1)
 			return;
 		
 		VelocityMultiplyFactor = theFactor;

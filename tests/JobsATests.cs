@@ -142,9 +142,10 @@ public class JobsATests
     [Fact]
     public void Options_ResolutionNoRevertsYesKeeps_QualityMovesVsyncMark()
     {
-        string[] s = Shows(HostRun.Run("wait 0.5; click Options Button; dropdown ResolutionDropdown 0; show; click DialogXButton; wait 0.5; show;"
-            + "dropdown ResolutionDropdown 13; click DialogYesButton; wait 9; show; find VsyncCheckMark;"
-            + "dropdown QualityDropdown 4; show; find VsyncCheckMark; dropdown QualityDropdown 0; show; find VsyncCheckMark"));
+        string[] s = Shows(HostRun.Run("wait 0.5; click Options Button; click Windowed Button; dropdown ResolutionDropdown 0; show;"
+            + "click DialogXButton; wait 0.5; show; dropdown ResolutionDropdown 13; click DialogYesButton; wait 9; show; find VsyncCheckMark;"
+            + "dropdown QualityDropdown 4; show; find VsyncCheckMark; dropdown QualityDropdown 0; show; find VsyncCheckMark;"
+            + "dropdown ResolutionDropdown 5; click DialogXButton; wait 0.5; show"));
         Assert.Contains("screen: 720x480", s[1]);
         Assert.Contains("screen: 1280x720", s[2]);
         Assert.Contains("screen: 1440x900", s[3]);
@@ -152,6 +153,7 @@ public class JobsATests
         Assert.Empty(Found(s[3], "VsyncCheckMark"));
         Assert.Single(Found(s[4], "VsyncCheckMark"));
         Assert.Empty(Found(s[5], "VsyncCheckMark"));
+        Assert.Contains("screen: 1440x900 windowed", s[6]);
     }
     // Built in the test process: the menu has no button above 10, so the gate is reached through the menu's own LoadLevel.
     [Fact]

@@ -132,6 +132,7 @@ public class JobsETests
     }
 
     static float blastY;
+    const string Limbs = "Goblin_armature/Hips_ctrl/spine_1/";
 
     static void NoteBlast()
     {
@@ -146,9 +147,19 @@ public class JobsETests
             (ObjectTypes.HammerTrap, 0f), (ObjectTypes.SwingingHammerTrap, 0f) })
         {
             blastY = -1;
+            Rigidbody toe = null;
             // As the tutorial teaches, a slime in front of the swinging maul slows the goblin into its swing.
-            var goblin = Walk("Goblin1", trap, 2.5f, NoteBlast, param: fuse, slime: trap == ObjectTypes.SwingingHammerTrap);
-            Assert.Equal((trap, 1, trap <= ObjectTypes.StickerBomb ? 0.2f : -1), (trap, goblin.Dead, MathF.Round(blastY, 2)));
+            var goblin = Walk("Goblin1", trap, 3.2f, () =>
+            {
+                NoteBlast();
+                // The hit frees a foot that the engine's physics would keep moving; the hammers push it six times faster.
+                if (toe == null && Goblin.Dead == 1)
+                    (toe = Goblin.transform.Find(Limbs + "Upper_leg.L/Bottom_leg.L/Foot.L/Toe.L").GetComponent<Rigidbody>()).velocity = Vector3.right;
+            }, param: fuse, slime: trap == ObjectTypes.SwingingHammerTrap);
+            // A second after the hit the goblin's head stops swinging.
+            var head = goblin.transform.Find(Limbs + "spine_2/spine_3/Neck/Head").GetComponent<Rigidbody>();
+            Assert.Equal((trap, 1, trap <= ObjectTypes.StickerBomb ? 0.2f : -1, trap is ObjectTypes.HammerTrap or ObjectTypes.SwingingHammerTrap, 0.1f),
+                (trap, goblin.Dead, MathF.Round(blastY, 2), toe.velocity.x >= 6, head.maxAngularVelocity));
         }
     }
 

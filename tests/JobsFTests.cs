@@ -218,14 +218,14 @@ public class JobsFTests
         string dir = Path.Combine(Path.GetTempPath(), "jobsf-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string o = Run("wait 1;click Level1;wait 2;click DialogYesButton;wait 0.05;inspect Arrow1;wait 0.1;inspect Arrow1;wait 0.3;inspect Arrow1;" +
-            "key i;wait 1;key i;wait 1;load Parts;slider Red Slider 0.25;slider Blue Slider 0.5;inspect Colour Box;click Colour Box;inspect Colour Box;" +
+            "key i;wait 4;load Parts;slider Red Slider 0.25;slider Blue Slider 0.5;inspect Colour Box;click Colour Box;inspect Colour Box;" +
             "click Press Key;wait 0.1;inspect Press Key;wait 0.5;inspect Press Key", null, dir);
         var arrow = Inspected(o, "Arrow1");
         Assert.True(N(arrow[0], "alpha") < N(arrow[1], "alpha") && N(arrow[2], "alpha") == 1);
         Assert.True(N(arrow[1], "ui") < N(arrow[0], "ui") && N(arrow[2], "ui") > N(arrow[1], "ui"));
         var shots = Directory.GetFiles(Path.Combine(dir, "ScreenshotFolder")).Select(Path.GetFileName).OrderBy(f => f).ToArray();
-        Assert.Equal(62, shots.Length);
-        Assert.Equal("0061 shot.png", shots[61]);
+        Assert.Equal(46, shots.Length);
+        Assert.Equal("0045 shot.png", shots[45]);
         var box = Inspected(o, "Colour Box");
         Assert.EndsWith("colour 0.25 1.00 0.50 1.00", box[0].Trim());
         Assert.NotEqual(box[0], box[1]);

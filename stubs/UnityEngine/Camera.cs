@@ -107,7 +107,9 @@ namespace UnityEngine
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; } = true;
 
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        // A window leaves the display in the desktop's mode, the largest one listed.
+        public static Resolution currentResolution =>
+            fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : available[available.Length - 1];
         public static Resolution[] resolutions => (Resolution[])available.Clone();
 
         public static void SetResolution(int width, int height, bool fullscreen)
