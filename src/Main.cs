@@ -269,6 +269,7 @@ public class Main : MonoBehaviour
             }
         }
         AudioClips = go.GetComponents<AudioSource>();
+        AudioSource[] PrefabClips = Canvas2DPrefab.GetComponents<AudioSource>();
         // Zero sound volume disables the sources; any other volume scales the value each source
         // had in the prefab.
         foreach (AudioSource aud in AudioClips)
@@ -280,7 +281,7 @@ public class Main : MonoBehaviour
             }
             else
             {
-                aud.volume = Canvas2DPrefab.GetComponents<AudioSource>()[Array.IndexOf(AudioClips, aud)].volume * Settings.SoundsVolume;
+                aud.volume = PrefabClips[Array.IndexOf(AudioClips, aud)].volume * Settings.SoundsVolume;
             }
         }
         TimeLeftText = trLeftTopText.GetComponent<Text>();
